@@ -376,12 +376,9 @@ namespace SoldeVex.PriveBex.Implementation.PRIDANIA.Business.TMToPYVar1
                                 }
                                 else
                                 {
-                                    // Decimal arithmetic divides before multiplying. 3/12 is
-                                    // exactly 0.25, but 5/12 is a repeating fraction, so the
-                                    // product can carry many decimal places. For example, 5/12 ×
-                                    // 6,000,000 comes out as about 2,500,000 with fractional
-                                    // residue.
-                                    result = quotaTaken / 12 * amountBase;
+                                    // Multiplying before dividing keeps a repeating fraction
+                                    // such as 5/12 from leaving a decimal residue.
+                                    result = quotaTaken * amountBase / 12;
                                 }
                             }
                             else if (quotaEmploye < Convert.ToDecimal("12"))
@@ -392,7 +389,7 @@ namespace SoldeVex.PriveBex.Implementation.PRIDANIA.Business.TMToPYVar1
                                 }
                                 else
                                 {
-                                    result = quotaTaken / 12 * amountBase;
+                                    result = quotaTaken * amountBase / 12;
                                 }
                             }
                         }
@@ -679,10 +676,9 @@ namespace SoldeVex.PriveBex.Implementation.PRIDANIA.Business.TMToPYVar1
                                 }
                                 else
                                 {
-                                    // Division happens first, so a taken of 4 gives 4/12 = 0.333…
-                                    // before the base and the factor 3 are applied. The result may
-                                    // not be a whole number.
-                                    result = quotaTaken / 12 * amountBase * Convert.ToDecimal("3");
+                                    // Multiplying before dividing keeps a repeating fraction
+                                    // such as 4/12 from leaving a decimal residue.
+                                    result = quotaTaken * amountBase * Convert.ToDecimal("3") / 12;
                                 }
                             }
                             else if (quotaEmploye < Convert.ToDecimal("12"))
@@ -693,7 +689,7 @@ namespace SoldeVex.PriveBex.Implementation.PRIDANIA.Business.TMToPYVar1
                                 }
                                 else
                                 {
-                                    result = quotaTaken / 12 * amountBase * Convert.ToDecimal("3");
+                                    result = quotaTaken * amountBase * Convert.ToDecimal("3") / 12;
                                 }
                             }
                         }
