@@ -140,7 +140,7 @@ namespace SoldeVex.PriveBex.Implementation.PRIDANIA.Business.TMToPYVar1
                 ((SoldeVex.PriveBex.Data.Access.DbInstance)(tmpDatabase as SoldeVex.PriveBex.Data.Access.DatabaseBase).Database).RollBackTransaction();
             }
 
-            return result.ToString();
+            return result;
         }
 
         /// <summary>
@@ -248,7 +248,7 @@ namespace SoldeVex.PriveBex.Implementation.PRIDANIA.Business.TMToPYVar1
 
                 // The absence type is fetched first because the procedure needs it as its fifth
                 // argument. If that lookup fails, an empty string is passed.
-                string coreType = this.GetAbsenceTypeCutiTahunan(personalData).ToString();
+                string absenceType = this.GetAbsenceTypeCutiTahunan(personalData);
                 
                 SoldeVex.PriveBex.Data.Access.DbParameter[] parameters = new SoldeVex.PriveBex.Data.Access.DbParameter[] { };
                 SoldeVex.PriveBex.Data.Access.DbParameter[] outputParam = new SoldeVex.PriveBex.Data.Access.DbParameter[] { };
@@ -277,8 +277,8 @@ namespace SoldeVex.PriveBex.Implementation.PRIDANIA.Business.TMToPYVar1
                         // The argument order must match the procedure: employee, period start,
                         // period end, employee type, absence type, then month setting.
                         string queryAmount
-                            = string.Format((" EXECUTE CBKTTMTOPYQUOTAEMP '{0}', '{1}', '{2}', '{3}', '{4}', '{5}' "), EscapeSql(personalData["EmployeeID"].ToString()),
-                                            EscapeSql(personalData["Column1"].ToString()), EscapeSql(personalData["Column2"].ToString()), EscapeSql(type.ToString()), EscapeSql(coreType.ToString()), EscapeSql(month.ToString()));
+                            = string.Format(" EXECUTE CBKTTMTOPYQUOTAEMP '{0}', '{1}', '{2}', '{3}', '{4}', '{5}' ", EscapeSql(personalData["EmployeeID"].ToString()),
+                                            EscapeSql(personalData["Column1"].ToString()), EscapeSql(personalData["Column2"].ToString()), EscapeSql(type), EscapeSql(absenceType), EscapeSql(month));
                         
                         commandText.Append(queryAmount);
                         result1 = dbAccess.ExecuteToDictionary(parameters, ref outputParam, commandText.ToString(), ref errMessage);
@@ -322,7 +322,7 @@ namespace SoldeVex.PriveBex.Implementation.PRIDANIA.Business.TMToPYVar1
 
                 string errMessage = string.Empty;
 
-                string coreType = this.GetAbsenceTypeCutiTahunan(personalData).ToString();
+                string absenceType = this.GetAbsenceTypeCutiTahunan(personalData);
 
                 SoldeVex.PriveBex.Data.Access.DbParameter[] parameters = new SoldeVex.PriveBex.Data.Access.DbParameter[] { };
                 SoldeVex.PriveBex.Data.Access.DbParameter[] outputParam = new SoldeVex.PriveBex.Data.Access.DbParameter[] { };
@@ -352,8 +352,8 @@ namespace SoldeVex.PriveBex.Implementation.PRIDANIA.Business.TMToPYVar1
                         commandText = new System.Text.StringBuilder();
                         System.Collections.Generic.IEnumerable<System.Collections.Generic.Dictionary<string, object>> result1 = new System.Collections.Generic.List<System.Collections.Generic.Dictionary<string, object>>();
                         string queryAmount
-                            = string.Format((" EXECUTE CBKTTMTOPYQUOTAEMP '{0}', '{1}', '{2}', '{3}', '{4}', '{5}' "), EscapeSql(personalData["EmployeeID"].ToString()),
-                                            EscapeSql(personalData["Column1"].ToString()), EscapeSql(personalData["Column2"].ToString()), EscapeSql(type.ToString()), EscapeSql(coreType.ToString()), EscapeSql(month.ToString()));
+                            = string.Format(" EXECUTE CBKTTMTOPYQUOTAEMP '{0}', '{1}', '{2}', '{3}', '{4}', '{5}' ", EscapeSql(personalData["EmployeeID"].ToString()),
+                                            EscapeSql(personalData["Column1"].ToString()), EscapeSql(personalData["Column2"].ToString()), EscapeSql(type), EscapeSql(absenceType), EscapeSql(month));
 
                         commandText.Append(queryAmount);
                         result1 = dbAccess.ExecuteToDictionary(parameters, ref outputParam, commandText.ToString(), ref errMessage);
@@ -366,7 +366,7 @@ namespace SoldeVex.PriveBex.Implementation.PRIDANIA.Business.TMToPYVar1
                             // The base is read again for every setting row through a separate call
                             // with its own connection. A failure inside that call returns "0"
                             // rather than throwing here.
-                            decimal amountBase = Convert.ToDecimal(this.GetAmountBaseCutiTahunan(personalData).ToString());
+                            decimal amountBase = Convert.ToDecimal(this.GetAmountBaseCutiTahunan(personalData));
 
                             if (quotaEmploye == Convert.ToDecimal("12"))
                             {
@@ -453,7 +453,7 @@ namespace SoldeVex.PriveBex.Implementation.PRIDANIA.Business.TMToPYVar1
                 ((SoldeVex.PriveBex.Data.Access.DbInstance)(tmpDatabase as SoldeVex.PriveBex.Data.Access.DatabaseBase).Database).RollBackTransaction();
             }
 
-            return result.ToString();
+            return result;
         }
 
         /// <summary>
@@ -553,7 +553,7 @@ namespace SoldeVex.PriveBex.Implementation.PRIDANIA.Business.TMToPYVar1
 
                 // The absence type is passed to the procedure as its fifth argument, so it must be
                 // fetched before the loop.
-                string coreType = this.GetAbsenceTypeCutiBesar(personalData).ToString();
+                string absenceType = this.GetAbsenceTypeCutiBesar(personalData);
 
                 SoldeVex.PriveBex.Data.Access.DbParameter[] parameters = new SoldeVex.PriveBex.Data.Access.DbParameter[] { };
                 SoldeVex.PriveBex.Data.Access.DbParameter[] outputParam = new SoldeVex.PriveBex.Data.Access.DbParameter[] { };
@@ -580,8 +580,8 @@ namespace SoldeVex.PriveBex.Implementation.PRIDANIA.Business.TMToPYVar1
                         commandText = new System.Text.StringBuilder();
                         System.Collections.Generic.IEnumerable<System.Collections.Generic.Dictionary<string, object>> result1 = new System.Collections.Generic.List<System.Collections.Generic.Dictionary<string, object>>();
                         string queryAmount
-                            = string.Format((" EXECUTE CBKTTMTOPYQUOTAEMP '{0}', '{1}', '{2}', '{3}', '{4}', '{5}' "), EscapeSql(personalData["EmployeeID"].ToString()),
-                                            EscapeSql(personalData["Column1"].ToString()), EscapeSql(personalData["Column2"].ToString()), EscapeSql(type.ToString()), EscapeSql(coreType.ToString()), EscapeSql(month.ToString()));
+                            = string.Format(" EXECUTE CBKTTMTOPYQUOTAEMP '{0}', '{1}', '{2}', '{3}', '{4}', '{5}' ", EscapeSql(personalData["EmployeeID"].ToString()),
+                                            EscapeSql(personalData["Column1"].ToString()), EscapeSql(personalData["Column2"].ToString()), EscapeSql(type), EscapeSql(absenceType), EscapeSql(month));
 
                         commandText.Append(queryAmount);
                         result1 = dbAccess.ExecuteToDictionary(parameters, ref outputParam, commandText.ToString(), ref errMessage);
@@ -624,7 +624,7 @@ namespace SoldeVex.PriveBex.Implementation.PRIDANIA.Business.TMToPYVar1
 
                 string errMessage = string.Empty;
 
-                string coreType = this.GetAbsenceTypeCutiBesar(personalData).ToString();
+                string absenceType = this.GetAbsenceTypeCutiBesar(personalData);
 
                 SoldeVex.PriveBex.Data.Access.DbParameter[] parameters = new SoldeVex.PriveBex.Data.Access.DbParameter[] { };
                 SoldeVex.PriveBex.Data.Access.DbParameter[] outputParam = new SoldeVex.PriveBex.Data.Access.DbParameter[] { };
@@ -653,8 +653,8 @@ namespace SoldeVex.PriveBex.Implementation.PRIDANIA.Business.TMToPYVar1
                         commandText = new System.Text.StringBuilder();
                         System.Collections.Generic.IEnumerable<System.Collections.Generic.Dictionary<string, object>> result1 = new System.Collections.Generic.List<System.Collections.Generic.Dictionary<string, object>>();
                         string queryAmount
-                            = string.Format((" EXECUTE CBKTTMTOPYQUOTAEMP '{0}', '{1}', '{2}', '{3}', '{4}', '{5}' "), EscapeSql(personalData["EmployeeID"].ToString()),
-                                            EscapeSql(personalData["Column1"].ToString()), EscapeSql(personalData["Column2"].ToString()), EscapeSql(type.ToString()), EscapeSql(coreType.ToString()), EscapeSql(month.ToString()));
+                            = string.Format(" EXECUTE CBKTTMTOPYQUOTAEMP '{0}', '{1}', '{2}', '{3}', '{4}', '{5}' ", EscapeSql(personalData["EmployeeID"].ToString()),
+                                            EscapeSql(personalData["Column1"].ToString()), EscapeSql(personalData["Column2"].ToString()), EscapeSql(type), EscapeSql(absenceType), EscapeSql(month));
 
                         commandText.Append(queryAmount);
                         result1 = dbAccess.ExecuteToDictionary(parameters, ref outputParam, commandText.ToString(), ref errMessage);
@@ -666,7 +666,7 @@ namespace SoldeVex.PriveBex.Implementation.PRIDANIA.Business.TMToPYVar1
                             decimal quotaTaken = Convert.ToDecimal(data["QuotaTaken"].ToString());
                             // The long-service base is looked up per setting row. A failed lookup
                             // yields 0, which makes the allowance 0 instead of raising an error.
-                            decimal amountBase = Convert.ToDecimal(this.GetAmountBaseCutiBesar(personalData).ToString());
+                            decimal amountBase = Convert.ToDecimal(this.GetAmountBaseCutiBesar(personalData));
 
                             if (quotaEmploye == Convert.ToDecimal("12"))
                             {
