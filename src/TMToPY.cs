@@ -361,14 +361,14 @@ namespace SoldeVex.PriveBex.Implementation.PRIDANIA.Business.TMToPYVar1
 
                         if (data != null)
                         {
-                            decimal quotaEmploye = Convert.ToDecimal(data["QuotaEmp"].ToString());
+                            decimal quotaEmp = Convert.ToDecimal(data["QuotaEmp"].ToString());
                             decimal quotaTaken = Convert.ToDecimal(data["QuotaTaken"].ToString());
                             // The base is read again for every setting row through a separate call
                             // with its own connection. A failure inside that call returns "0"
                             // rather than throwing here.
                             decimal amountBase = Convert.ToDecimal(this.GetAmountBaseCutiTahunan(personalData));
 
-                            if (quotaEmploye == Convert.ToDecimal("12"))
+                            if (quotaEmp == 12)
                             {
                                 if (quotaTaken >= 6)
                                 {
@@ -381,7 +381,7 @@ namespace SoldeVex.PriveBex.Implementation.PRIDANIA.Business.TMToPYVar1
                                     result = quotaTaken * amountBase / 12;
                                 }
                             }
-                            else if (quotaEmploye < Convert.ToDecimal("12"))
+                            else if (quotaEmp < 12)
                             {
                                 if (quotaTaken >= 6)
                                 {
@@ -662,34 +662,34 @@ namespace SoldeVex.PriveBex.Implementation.PRIDANIA.Business.TMToPYVar1
 
                         if (data != null)
                         {
-                            decimal quotaEmploye = Convert.ToDecimal(data["QuotaEmp"].ToString());
+                            decimal quotaEmp = Convert.ToDecimal(data["QuotaEmp"].ToString());
                             decimal quotaTaken = Convert.ToDecimal(data["QuotaTaken"].ToString());
                             // The long-service base is looked up per setting row. A failed lookup
                             // yields 0, which makes the allowance 0 instead of raising an error.
                             decimal amountBase = Convert.ToDecimal(this.GetAmountBaseCutiBesar(personalData));
 
-                            if (quotaEmploye == Convert.ToDecimal("12"))
+                            if (quotaEmp == 12)
                             {
                                 if (quotaTaken >= 6)
                                 {
-                                    result = amountBase * Convert.ToDecimal("3");
+                                    result = amountBase * 3;
                                 }
                                 else
                                 {
                                     // Multiplying before dividing keeps a repeating fraction
                                     // such as 4/12 from leaving a decimal residue.
-                                    result = quotaTaken * amountBase * Convert.ToDecimal("3") / 12;
+                                    result = quotaTaken * amountBase * 3 / 12;
                                 }
                             }
-                            else if (quotaEmploye < Convert.ToDecimal("12"))
+                            else if (quotaEmp < 12)
                             {
                                 if (quotaTaken >= 6)
                                 {
-                                    result = amountBase * Convert.ToDecimal("3");
+                                    result = amountBase * 3;
                                 }
                                 else
                                 {
-                                    result = quotaTaken * amountBase * Convert.ToDecimal("3") / 12;
+                                    result = quotaTaken * amountBase * 3 / 12;
                                 }
                             }
                         }
