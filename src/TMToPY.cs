@@ -89,7 +89,7 @@ namespace SoldeVex.PriveBex.Implementation.PRIDANIA.Business.TMToPYVar1
             }
             catch (System.Exception ex)
             {
-                ((SoldeVex.PriveBex.Data.Access.DbInstance)(tmpDatabase as SoldeVex.PriveBex.Data.Access.DatabaseBase).Database).RollBackTransaction();
+                (tmpDatabase as SoldeVex.PriveBex.Data.Access.DatabaseBase).Database.RollBackTransaction();
             }
 
             return summary;
@@ -137,7 +137,7 @@ namespace SoldeVex.PriveBex.Implementation.PRIDANIA.Business.TMToPYVar1
             catch (System.Exception ex)
             {
                 summary = ex.Message;
-                ((SoldeVex.PriveBex.Data.Access.DbInstance)(tmpDatabase as SoldeVex.PriveBex.Data.Access.DatabaseBase).Database).RollBackTransaction();
+                (tmpDatabase as SoldeVex.PriveBex.Data.Access.DatabaseBase).Database.RollBackTransaction();
             }
 
             return result;
@@ -220,7 +220,7 @@ namespace SoldeVex.PriveBex.Implementation.PRIDANIA.Business.TMToPYVar1
             catch (System.Exception ex)
             {
                 summary = ex.Message;
-                ((SoldeVex.PriveBex.Data.Access.DbInstance)(tmpDatabase as SoldeVex.PriveBex.Data.Access.DatabaseBase).Database).RollBackTransaction();
+                (tmpDatabase as SoldeVex.PriveBex.Data.Access.DatabaseBase).Database.RollBackTransaction();
             }
 
             return result.ToString();
@@ -295,7 +295,7 @@ namespace SoldeVex.PriveBex.Implementation.PRIDANIA.Business.TMToPYVar1
             catch (System.Exception ex)
             {
                 summary = ex.Message;
-                ((SoldeVex.PriveBex.Data.Access.DbInstance)(tmpDatabase as SoldeVex.PriveBex.Data.Access.DatabaseBase).Database).RollBackTransaction();
+                (tmpDatabase as SoldeVex.PriveBex.Data.Access.DatabaseBase).Database.RollBackTransaction();
             }
 
             return result.ToString();
@@ -400,7 +400,7 @@ namespace SoldeVex.PriveBex.Implementation.PRIDANIA.Business.TMToPYVar1
             catch (System.Exception ex)
             {
                 summary = ex.Message;
-                ((SoldeVex.PriveBex.Data.Access.DbInstance)(tmpDatabase as SoldeVex.PriveBex.Data.Access.DatabaseBase).Database).RollBackTransaction();
+                (tmpDatabase as SoldeVex.PriveBex.Data.Access.DatabaseBase).Database.RollBackTransaction();
             }
 
             return result.ToString();
@@ -450,7 +450,7 @@ namespace SoldeVex.PriveBex.Implementation.PRIDANIA.Business.TMToPYVar1
             catch (System.Exception ex)
             {
                 summary = ex.Message;
-                ((SoldeVex.PriveBex.Data.Access.DbInstance)(tmpDatabase as SoldeVex.PriveBex.Data.Access.DatabaseBase).Database).RollBackTransaction();
+                (tmpDatabase as SoldeVex.PriveBex.Data.Access.DatabaseBase).Database.RollBackTransaction();
             }
 
             return result;
@@ -526,7 +526,7 @@ namespace SoldeVex.PriveBex.Implementation.PRIDANIA.Business.TMToPYVar1
             catch (System.Exception ex)
             {
                 summary = ex.Message;
-                ((SoldeVex.PriveBex.Data.Access.DbInstance)(tmpDatabase as SoldeVex.PriveBex.Data.Access.DatabaseBase).Database).RollBackTransaction();
+                (tmpDatabase as SoldeVex.PriveBex.Data.Access.DatabaseBase).Database.RollBackTransaction();
             }
 
             return result.ToString();
@@ -598,7 +598,7 @@ namespace SoldeVex.PriveBex.Implementation.PRIDANIA.Business.TMToPYVar1
             catch (System.Exception ex)
             {
                 summary = ex.Message;
-                ((SoldeVex.PriveBex.Data.Access.DbInstance)(tmpDatabase as SoldeVex.PriveBex.Data.Access.DatabaseBase).Database).RollBackTransaction();
+                (tmpDatabase as SoldeVex.PriveBex.Data.Access.DatabaseBase).Database.RollBackTransaction();
             }
 
             return result.ToString();
@@ -700,7 +700,7 @@ namespace SoldeVex.PriveBex.Implementation.PRIDANIA.Business.TMToPYVar1
             catch (System.Exception ex)
             {
                 summary = ex.Message;
-                ((SoldeVex.PriveBex.Data.Access.DbInstance)(tmpDatabase as SoldeVex.PriveBex.Data.Access.DatabaseBase).Database).RollBackTransaction();
+                (tmpDatabase as SoldeVex.PriveBex.Data.Access.DatabaseBase).Database.RollBackTransaction();
             }
 
             // Uses the current culture when formatting. Callers that convert this string back with
