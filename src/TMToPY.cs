@@ -152,7 +152,7 @@ namespace SoldeVex.PriveBex.Implementation.PRIDANIA.Business.TMToPYVar1
         {
 
             string summary = string.Empty;
-            decimal result = 00;
+            decimal result = 0;
             SoldeVex.PriveBex.Data.Access.IDatabase tmpDatabase = SoldeVex.PriveBex.Data.Access.DatabaseFactory.Create();
 
             try
@@ -235,7 +235,7 @@ namespace SoldeVex.PriveBex.Implementation.PRIDANIA.Business.TMToPYVar1
         {
 
             string summary = string.Empty;
-            decimal result = 00;
+            decimal result = 0;
             SoldeVex.PriveBex.Data.Access.IDatabase tmpDatabase = SoldeVex.PriveBex.Data.Access.DatabaseFactory.Create();
 
             try
@@ -311,7 +311,7 @@ namespace SoldeVex.PriveBex.Implementation.PRIDANIA.Business.TMToPYVar1
         {
 
             string summary = string.Empty;
-            decimal result = 00;
+            decimal result = 0;
             SoldeVex.PriveBex.Data.Access.IDatabase tmpDatabase = SoldeVex.PriveBex.Data.Access.DatabaseFactory.Create();
 
             try
@@ -465,7 +465,7 @@ namespace SoldeVex.PriveBex.Implementation.PRIDANIA.Business.TMToPYVar1
         {
 
             string summary = string.Empty;
-            decimal result = 00;
+            decimal result = 0;
             SoldeVex.PriveBex.Data.Access.IDatabase tmpDatabase = SoldeVex.PriveBex.Data.Access.DatabaseFactory.Create();
 
             try
@@ -540,7 +540,7 @@ namespace SoldeVex.PriveBex.Implementation.PRIDANIA.Business.TMToPYVar1
         {
 
             string summary = string.Empty;
-            decimal result = 00;
+            decimal result = 0;
             SoldeVex.PriveBex.Data.Access.IDatabase tmpDatabase = SoldeVex.PriveBex.Data.Access.DatabaseFactory.Create();
 
             try
@@ -613,7 +613,7 @@ namespace SoldeVex.PriveBex.Implementation.PRIDANIA.Business.TMToPYVar1
         {
 
             string summary = string.Empty;
-            decimal result = 00;
+            decimal result = 0;
             SoldeVex.PriveBex.Data.Access.IDatabase tmpDatabase = SoldeVex.PriveBex.Data.Access.DatabaseFactory.Create();
 
             try
