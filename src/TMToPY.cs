@@ -25,7 +25,6 @@ namespace SoldeVex.PriveBex.Implementation.PRIDANIA.Business.TMToPYVar1
         public string GetTotalWorkDay(System.Collections.Generic.Dictionary<string, object> personalData)
         {
 
-            string result = string.Empty;
             string summary = string.Empty;
             SoldeVex.PriveBex.Data.Access.IDatabase tmpDatabase = SoldeVex.PriveBex.Data.Access.DatabaseFactory.Create();
             var dataConfig = System.Configuration.ConfigurationManager.GetSection("SolreraDataAccess") as SoldeVex.PriveBex.Data.Access.DataConfigSection;
