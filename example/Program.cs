@@ -2,7 +2,7 @@ namespace Example
 {
     /// <summary>
     /// Does the payroll engine's part: registers the database provider, builds the employee's
-    /// personalData and prints the answer of each TMToPY job.
+    /// personalData and prints the answer of each TMToPY method.
     /// </summary>
     public static class Program
     {

@@ -1,7 +1,7 @@
 namespace Tests
 {
     /// <summary>
-    /// Runs each TMToPY job as the example joins it, on a fresh stand-in database built from the
+    /// Runs each TMToPY method as the example joins it, on a fresh stand-in database built from the
     /// db/ scripts, with the rows each test needs added through DbAccess.
     /// </summary>
     public class TMToPYTests

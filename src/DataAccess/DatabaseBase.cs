@@ -14,7 +14,7 @@ namespace SoldeVex.PriveBex.Data.Access
         }
 
         /// <summary>
-        /// The instance whose transaction callers roll back when a job fails.
+        /// The instance whose transaction callers roll back when a method fails.
         /// </summary>
         public DbInstance Database { get; private set; }
     }
